@@ -1,0 +1,25 @@
+namespace Allabex.WindowsServiceManager
+{
+    /// <summary>
+    /// Константы программы.
+    /// </summary>
+    internal static class Constants
+    {
+        /// <summary>
+        /// Папка .NET Framework 4 относительно папки Windows.
+        /// </summary>
+        public const string dotNetFrameworkDir = "Microsoft.NET\\Framework\\v4.0.30319\\";
+
+        public const string installUtilFile = "InstallUtil.exe";
+
+        /// <summary>
+        /// Программа инсталляции относительно папки программы.
+        /// </summary>
+        public const string installUtilPath = "InstallUtil\\" + installUtilFile;
+
+        /// <summary>
+        /// Папка сервисов относительно Program Files.
+        /// </summary>
+        public const string defaultServicesDir = "Allabex";
+    }
+}
