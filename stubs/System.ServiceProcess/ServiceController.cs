@@ -74,9 +74,13 @@ namespace System.ServiceProcess
             if (String.IsNullOrEmpty(imagePath))
                 throw new InvalidOperationException(String.Format("Служба {0} не установлена.", ServiceName));
 
+            // mono-service refuses to start while a lock file is left from a process that has ended.
+            File.Delete(LockFile);
             ProcessStartInfo startInfo = new ProcessStartInfo("mono-service",
                 String.Format("-l:\"{0}\" {1}", LockFile, imagePath));
             startInfo.UseShellExecute = false;
+            // Mono looks in the working directory for assemblies, where the SCM's stand-in may lie.
+            startInfo.WorkingDirectory = Path.GetDirectoryName(imagePath.Replace("\"", ""));
             Process.Start(startInfo).WaitForExit();
             WaitFor(() => Pid() != null);
         }

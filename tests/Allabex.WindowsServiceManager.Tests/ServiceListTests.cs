@@ -1,0 +1,51 @@
+using System.ServiceProcess;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Allabex.WindowsServiceManager.Tests
+{
+    public class ServiceListTests : Harness
+    {
+        public ServiceListTests()
+        {
+            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
+            Register("Allabex.WCF.Other", SampleExe, "Не из семейства");
+            Assert.True(WaitFor(() => Services.Count == 1));
+        }
+
+        [Fact]
+        public void ListsTheFamilyWithAddressAndStatus()
+        {
+            ServiceInfo sample = Services[0];
+            Assert.Equal(SampleName, sample.Name, true);
+            Assert.Equal("Тестовый сервис Allabex", sample.DisplayName);
+            Assert.Equal("Тестовый сервис", sample.Description);
+            Assert.Equal("http://localhost:8731/SampleService/", sample.Address);
+            Assert.Equal(ServiceControllerStatus.Stopped, sample.Status);
+            Assert.Equal("из 1", Field<ToolStripLabel>("tbiCount").Text);
+        }
+
+        [Fact]
+        public void StartsAndStopsTheSelectedService()
+        {
+            Click("tbiServiceStartStop");
+            Assert.True(WaitFor(() => Services[0].Status == ServiceControllerStatus.Running
+                && Field<ToolStripMenuItem>("cmiServiceStartStop").Text == "Остановить"));
+            Assert.Equal("Остановить сервис", Field<ToolStripButton>("tbiServiceStartStop").ToolTipText);
+
+            Click("cmiServiceStartStop");
+            Assert.True(WaitFor(() => Services[0].Status == ServiceControllerStatus.Stopped
+                && Field<ToolStripMenuItem>("cmiServiceStartStop").Text == "Запустить"));
+            Assert.Equal("Запустить сервис", Field<ToolStripButton>("tbiServiceStartStop").ToolTipText);
+        }
+
+        [Fact]
+        public void StartsAndStopsAll()
+        {
+            Click("tbiStartAll");
+            Assert.True(WaitFor(() => Services[0].Status == ServiceControllerStatus.Running));
+            Click("tbiStopAll");
+            Assert.True(WaitFor(() => Services[0].Status == ServiceControllerStatus.Stopped));
+        }
+    }
+}
