@@ -41,7 +41,7 @@ namespace Allabex.WindowsServiceManager.Forms
                 // from settings, then next to this program; null means none exists, and
                 // File.Exists(null) is false, so the callers show the "not found" message.
                 string result = Path.Combine((Environment.GetEnvironmentVariable("windir",
-                    EnvironmentVariableTarget.Machine)),
+                    EnvironmentVariableTarget.Machine) ?? ""),
                     (Constants.dotNetFrameworkDir + Constants.installUtilFile));
 
                 if (!File.Exists(result))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,6 +36,10 @@ namespace Allabex.WindowsServiceManager.Tests
         {
             Registry.LocalMachine.DeleteSubKeyTree(ServicesKey, false);
             Registry.LocalMachine.CreateSubKey(ServicesKey).Close();
+            // The test host's Application.StartupPath is its own folder, so the tools are given
+            // through the program's settings.
+            Settings["SERVICE_INSTALLER"] = Path.Combine(Dir, "InstallUtil", "InstallUtil.exe");
+            Settings["SERVICE_CONFIG_EDITOR"] = Path.Combine(Dir, "SvcConfigEditor", "SvcConfigEditor.exe");
             Form = new MainForm();
             Form.Show();
             Application.DoEvents();
@@ -60,9 +65,14 @@ namespace Allabex.WindowsServiceManager.Tests
             }
         }
 
+        protected static SettingsBase Settings
+        {
+            get { return (SettingsBase)typeof(MainForm).Assembly.GetType("Allabex.WindowsServiceManager.Properties.Settings").GetProperty("Default").GetValue(null); }
+        }
+
         protected T Field<T>(string name)
         {
-            return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+            return (T)Private(Form, typeof(MainForm), name);
         }
 
         protected List<ServiceInfo> Services
@@ -112,15 +122,25 @@ namespace Allabex.WindowsServiceManager.Tests
         protected static List<string> Answer(Action action, params DialogResult[] results)
         {
             List<string> texts = new List<string>();
-            WhileModal(action, box =>
-            {
-                FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (text == null || texts.Count == results.Length) return false;
-                texts.Add((string)text.GetValue(box));
-                box.DialogResult = results[texts.Count - 1];
-                return true;
-            });
+            WhileModal(action, box => texts.Count < results.Length && AnswerBox(box, texts, results[texts.Count]));
             return texts;
+        }
+
+        /// <summary>
+        /// Answers a message box and records its text; false for any other form.
+        /// </summary>
+        protected static bool AnswerBox(Form box, List<string> texts, DialogResult result)
+        {
+            FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (text == null) return false;
+            texts.Add((string)text.GetValue(box));
+            box.DialogResult = result;
+            return true;
+        }
+
+        protected static object Private(object owner, Type type, string name)
+        {
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }
