@@ -1,0 +1,60 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Allabex.WindowsServiceManager.Tests
+{
+    public class ServiceCommandTests : Harness
+    {
+        private string ShowInformation(string imagePath)
+        {
+            Register(SampleName, imagePath, "Тестовый сервис Allabex");
+            Assert.True(WaitFor(() => Services.Count == 1));
+            return Assert.Single(Answer(() => Click("cmiServiceInfo"), DialogResult.OK));
+        }
+
+        [Fact]
+        public void InformationIsReadFromTheServiceFile()
+        {
+            string text = ShowInformation(SampleExe);
+            Assert.Contains("Описание: Тестовый сервис\n", text);
+            Assert.Contains("Версия: 1.2.3.4\n", text);
+            Assert.Contains("Разработчик: Allabex Test\n", text);
+            Assert.Contains("Права: © Allabex Test\n", text);
+            Assert.Contains("Расположение: \n" + SampleExe, text);
+        }
+
+        [Fact]
+        public void InformationWithoutVersion()
+        {
+            Assert.Contains("Версия: Не определена\n", ShowInformation(SampleExe + ".config"));
+        }
+
+        [Fact]
+        public void SettingsOpenTheConfigInTheEditor()
+        {
+            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
+            Assert.True(WaitFor(() => Services.Count == 1));
+            Click("cmiServiceConnectionSettings");
+
+            string pid = null;
+            Assert.True(WaitFor(() => (pid = Directory.GetDirectories("/proc").Select(Path.GetFileName).FirstOrDefault(p =>
+            {
+                try { return File.ReadAllText("/proc/" + p + "/cmdline").Contains("SvcConfigEditor.exe\0" + SampleExe + ".config"); }
+                catch (IOException) { return false; }
+            })) != null));
+            Process.GetProcessById(int.Parse(pid)).Kill();
+        }
+
+        [Fact]
+        public void SettingsWarnWhenNoEditorIsFound()
+        {
+            Settings["SERVICE_CONFIG_EDITOR"] = "";
+            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
+            Assert.True(WaitFor(() => Services.Count == 1));
+            Assert.Equal(new[] { "Редактор настроек не найден." }, Answer(() => Click("cmiServiceConnectionSettings"), DialogResult.OK));
+        }
+    }
+}
