@@ -13,9 +13,10 @@ namespace Allabex.WindowsServiceManager
         public const string installUtilFile = "InstallUtil.exe";
 
         /// <summary>
-        /// Программа инсталляции относительно папки программы.
+        /// Программа инсталляции относительно папки программы. The separator is the system's: Mono
+        /// takes the folder of a program started by a path with a backslash for the parent folder.
         /// </summary>
-        public const string installUtilPath = "InstallUtil\\" + installUtilFile;
+        public static readonly string installUtilPath = System.IO.Path.Combine("InstallUtil", installUtilFile);
 
         /// <summary>
         /// Папка сервисов относительно Program Files.
