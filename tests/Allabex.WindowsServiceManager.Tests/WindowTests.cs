@@ -28,7 +28,7 @@ namespace Allabex.WindowsServiceManager.Tests
             Assert.True(Form.Visible);
 
             Answer(() => Click("niExit"), DialogResult.Yes);
-            Assert.True(WaitFor(() => Form.IsDisposed || !Form.Visible));
+            Assert.True(WaitFor(() => Form.IsDisposed));
         }
 
         [Fact]
