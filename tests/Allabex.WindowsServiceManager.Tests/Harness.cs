@@ -65,6 +65,15 @@ namespace Allabex.WindowsServiceManager.Tests
             }
         }
 
+        /// <summary>
+        /// Registers the sample service as its installer does and waits until the list shows it.
+        /// </summary>
+        protected void RegisterSample(string imagePath)
+        {
+            Register(SampleName, imagePath, "Тестовый сервис Allabex");
+            Assert.True(WaitFor(() => Services.Count == 1));
+        }
+
         protected static SettingsBase Settings
         {
             get { return (SettingsBase)typeof(MainForm).Assembly.GetType("Allabex.WindowsServiceManager.Properties.Settings").GetProperty("Default").GetValue(null); }

@@ -41,8 +41,7 @@ namespace Allabex.WindowsServiceManager.Tests
         [Fact]
         public void RefusesAListedService()
         {
-            Register(SampleName, Path.Combine(Dir, "elsewhere.exe"), "Тестовый сервис Allabex");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(Path.Combine(Dir, "elsewhere.exe"));
             string text = Assert.Single(Install(SampleExe));
             Assert.Contains("Сервис 'Allabex.WCF.SampleService' уже установлен.", text);
             Assert.EndsWith("elsewhere.exe", Services[0].FileName);
@@ -59,8 +58,7 @@ namespace Allabex.WindowsServiceManager.Tests
         [Fact]
         public void UninstallStopsAndRemovesTheServiceAfterTwoYes()
         {
-            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(SampleExe);
             Click("tbiServiceStartStop");
             Assert.True(WaitFor(() => Services[0].Status == ServiceControllerStatus.Running));
 

@@ -10,8 +10,7 @@ namespace Allabex.WindowsServiceManager.Tests
     {
         private string ShowInformation(string imagePath)
         {
-            Register(SampleName, imagePath, "Тестовый сервис Allabex");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(imagePath);
             return Assert.Single(Answer(() => Click("cmiServiceInfo"), DialogResult.OK));
         }
 
@@ -35,8 +34,7 @@ namespace Allabex.WindowsServiceManager.Tests
         [Fact]
         public void SettingsOpenTheConfigInTheEditor()
         {
-            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(SampleExe);
             Click("cmiServiceConnectionSettings");
 
             string pid = null;
@@ -52,8 +50,7 @@ namespace Allabex.WindowsServiceManager.Tests
         public void SettingsWarnWhenNoEditorIsFound()
         {
             Settings["SERVICE_CONFIG_EDITOR"] = "";
-            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(SampleExe);
             Assert.Equal(new[] { "Редактор настроек не найден." }, Answer(() => Click("cmiServiceConnectionSettings"), DialogResult.OK));
         }
     }

@@ -8,9 +8,8 @@ namespace Allabex.WindowsServiceManager.Tests
     {
         public ServiceListTests()
         {
-            Register(SampleName, SampleExe, "Тестовый сервис Allabex");
             Register("Allabex.WCF.Other", SampleExe, "Не из семейства");
-            Assert.True(WaitFor(() => Services.Count == 1));
+            RegisterSample(SampleExe);
         }
 
         [Fact]
