@@ -475,8 +475,12 @@ namespace Allabex.WindowsServiceManager.Forms
         {
             // The list is rebuilt from the registry and the config files on every tick of the 500
             // ms timer, so each tick replaces the binding source's data and the whole refresh runs
-            // on the UI thread.
-            serviceBindingSource.DataSource = GetServiceInfoList();
+            // on the UI thread. The selected service is found again by name, so the commands keep
+            // acting on the row that the user chose.
+            String currentName = CurrentService != null ? CurrentService.Name : null;
+            List<ServiceInfo> serviceList = GetServiceInfoList();
+            serviceBindingSource.DataSource = serviceList;
+            serviceBindingSource.Position = serviceList.FindIndex(s => s.Name == currentName);
 
             if (serviceBindingSource.Count == 0)
             {

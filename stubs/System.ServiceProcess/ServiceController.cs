@@ -50,7 +50,8 @@ namespace System.ServiceProcess
             using (RegistryKey services = Registry.LocalMachine.OpenSubKey(servicesKey))
             {
                 if (services == null) return new ServiceController[0];
-                return services.GetSubKeyNames().Select(name =>
+                // Ordered by name, as the SCM lists them.
+                return services.GetSubKeyNames().OrderBy(name => name).Select(name =>
                 {
                     using (RegistryKey key = services.OpenSubKey(name))
                         return new ServiceController(name, (string)key.GetValue("DisplayName", name));

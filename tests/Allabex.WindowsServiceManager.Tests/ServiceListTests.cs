@@ -39,6 +39,21 @@ namespace Allabex.WindowsServiceManager.Tests
         }
 
         [Fact]
+        public void TheSelectedServiceOutlivesTheRefresh()
+        {
+            Register("Allabex.WCF.SecondService", SampleExe, "Второй сервис");
+            Assert.True(WaitFor(() => Services.Count == 2));
+            Field<BindingSource>("serviceBindingSource").Position = 1;
+            Register("Allabex.WCF.AService", SampleExe, "Новый сервис перед выбранным");
+            Assert.True(WaitFor(() => Services.Count == 3));
+
+            Click("tbiServiceStartStop");
+            Assert.True(WaitFor(() => Services[2].Status == ServiceControllerStatus.Running));
+            Assert.Equal("allabex.wcf.secondservice", Services[2].Name, true);
+            Assert.Equal(ServiceControllerStatus.Stopped, Services[1].Status);
+        }
+
+        [Fact]
         public void StartsAndStopsAll()
         {
             Click("tbiStartAll");
