@@ -317,7 +317,7 @@ namespace Allabex.WindowsServiceManager.Forms
                         // read failed, and the editor then gets an empty argument.
                         String msgArgument = String.Format("\"{0}\"", CurrentService.ConfigFileName);
                         ProcessStartInfo msgInfo = new ProcessStartInfo(Path, msgArgument);
-                        Process msgProcess = Process.Start(msgInfo);
+                        using (Process msgProcess = Process.Start(msgInfo)) { }
                     }
                     catch (Exception ex)
                     {
@@ -585,8 +585,10 @@ namespace Allabex.WindowsServiceManager.Forms
                     // The service's executable path and description are read from the registry key
                     // of the same name; if any step throws, the whole block is skipped and
                     // FileName, ConfigFileName and DisplayName stay unset for that row.
-                    string[] names = Microsoft.Win32.Registry.LocalMachine.
-                        OpenSubKey("SYSTEM\\CurrentControlSet\\Services").GetSubKeyNames();
+                    Microsoft.Win32.RegistryKey servicesKey = Microsoft.Win32.Registry.LocalMachine.
+                        OpenSubKey("SYSTEM\\CurrentControlSet\\Services");
+                    string[] names = servicesKey.GetSubKeyNames();
+                    servicesKey.Close();
                     foreach (string name in names)
                     {
                         if (svc.Name.Equals(name,
@@ -620,6 +622,7 @@ namespace Allabex.WindowsServiceManager.Forms
                                     svc.Description = GetServiceDescription(svc.FileName);
                                 }
                             }
+                            key.Close();
                         }
                     }
                 }
@@ -714,10 +717,11 @@ namespace Allabex.WindowsServiceManager.Forms
                 try
                 {
                     Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    object[] obj = asw.GetCustomAttributes(typeof(AssemblyDescriptionAttribute), false);
+                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                        a.AttributeType.FullName == typeof(AssemblyDescriptionAttribute).FullName).ToArray();
                     // Throws when the assembly has no description attribute, which sends the
                     // lookup to the file's Comments field.
-                    result = ((AssemblyDescriptionAttribute)obj[0]).Description;
+                    result = (string)obj[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -746,8 +750,9 @@ namespace Allabex.WindowsServiceManager.Forms
                 try
                 {
                     Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    object[] obj = asw.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false);
-                    result = ((AssemblyDescriptionAttribute)obj[0]).Description;
+                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                        a.AttributeType.FullName == typeof(AssemblyCopyrightAttribute).FullName).ToArray();
+                    result = (string)obj[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -776,8 +781,9 @@ namespace Allabex.WindowsServiceManager.Forms
                 try
                 {
                     Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    object[] obj = asw.GetCustomAttributes(typeof(AssemblyCompanyAttribute), false);
-                    result = ((AssemblyDescriptionAttribute)obj[0]).Description;
+                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                        a.AttributeType.FullName == typeof(AssemblyCompanyAttribute).FullName).ToArray();
+                    result = (string)obj[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -800,7 +806,8 @@ namespace Allabex.WindowsServiceManager.Forms
 
             try
             {
-                AssumeDir = global::Allabex.WindowsServiceManager.Properties.Settings.Default.SERVICES_DIR;
+                if (Directory.Exists(global::Allabex.WindowsServiceManager.Properties.Settings.Default.SERVICES_DIR))
+                    AssumeDir = global::Allabex.WindowsServiceManager.Properties.Settings.Default.SERVICES_DIR;
             }
             catch { }
 
