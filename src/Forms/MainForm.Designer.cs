@@ -33,7 +33,7 @@ namespace Allabex.WindowsServiceManager.Forms
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.timer = new System.Windows.Forms.Timer(this.components);
             this.gridServiceList = new System.Windows.Forms.DataGridView();
-            this.briefDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.displayNameDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.dataGridViewTextBoxColumn6 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.addressDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.statusDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -104,7 +104,7 @@ namespace Allabex.WindowsServiceManager.Forms
             this.gridServiceList.BackgroundColor = System.Drawing.SystemColors.ControlDark;
             this.gridServiceList.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.gridServiceList.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
-            this.briefDataGridViewTextBoxColumn,
+            this.displayNameDataGridViewTextBoxColumn,
             this.dataGridViewTextBoxColumn6,
             this.addressDataGridViewTextBoxColumn,
             this.statusDataGridViewTextBoxColumn,
@@ -129,13 +129,13 @@ namespace Allabex.WindowsServiceManager.Forms
             this.gridServiceList.CellMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.gridServiceList_CellMouseClick);
             this.gridServiceList.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.gridServiceList_CellDoubleClick);
             // 
-            // briefDataGridViewTextBoxColumn
+            // displayNameDataGridViewTextBoxColumn
             // 
-            this.briefDataGridViewTextBoxColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.Fill;
-            this.briefDataGridViewTextBoxColumn.DataPropertyName = "DisplayName";
-            this.briefDataGridViewTextBoxColumn.HeaderText = "Сервис";
-            this.briefDataGridViewTextBoxColumn.Name = "briefDataGridViewTextBoxColumn";
-            this.briefDataGridViewTextBoxColumn.ReadOnly = true;
+            this.displayNameDataGridViewTextBoxColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.Fill;
+            this.displayNameDataGridViewTextBoxColumn.DataPropertyName = "DisplayName";
+            this.displayNameDataGridViewTextBoxColumn.HeaderText = "Сервис";
+            this.displayNameDataGridViewTextBoxColumn.Name = "displayNameDataGridViewTextBoxColumn";
+            this.displayNameDataGridViewTextBoxColumn.ReadOnly = true;
             // 
             // dataGridViewTextBoxColumn6
             // 
@@ -611,7 +611,7 @@ namespace Allabex.WindowsServiceManager.Forms
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
         private System.Windows.Forms.ToolStripButton tbiServiceShow;
         private System.Windows.Forms.ToolStripMenuItem cmiServiceShow;
-        private System.Windows.Forms.DataGridViewTextBoxColumn briefDataGridViewTextBoxColumn;
+        private System.Windows.Forms.DataGridViewTextBoxColumn displayNameDataGridViewTextBoxColumn;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn6;
         private System.Windows.Forms.DataGridViewTextBoxColumn addressDataGridViewTextBoxColumn;
         private System.Windows.Forms.DataGridViewTextBoxColumn statusDataGridViewTextBoxColumn;
