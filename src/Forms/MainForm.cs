@@ -300,23 +300,23 @@ namespace Allabex.WindowsServiceManager.Forms
             {
                 // The configured editor path is tried first, then the copy bundled under the
                 // program's directory.
-                String Path = global::Allabex.WindowsServiceManager.Properties.Settings.Default.SERVICE_CONFIG_EDITOR;
-                Boolean ConfigExists = File.Exists(Path);
+                String EditorPath = global::Allabex.WindowsServiceManager.Properties.Settings.Default.SERVICE_CONFIG_EDITOR;
+                Boolean EditorExists = File.Exists(EditorPath);
 
-                if (!ConfigExists)
+                if (!EditorExists)
                 {
-                    Path = System.IO.Path.Combine(Application.StartupPath, "SvcConfigEditor\\SvcConfigEditor.exe");
-                    ConfigExists = File.Exists(Path);
+                    EditorPath = Path.Combine(Application.StartupPath, "SvcConfigEditor\\SvcConfigEditor.exe");
+                    EditorExists = File.Exists(EditorPath);
                 }
 
-                if (ConfigExists)
+                if (EditorExists)
                 {
                     try
                     {
                         // The config path is quoted for the editor; it is empty when the registry
                         // read failed, and the editor then gets an empty argument.
                         String msgArgument = String.Format("\"{0}\"", CurrentService.ConfigFileName);
-                        ProcessStartInfo msgInfo = new ProcessStartInfo(Path, msgArgument);
+                        ProcessStartInfo msgInfo = new ProcessStartInfo(EditorPath, msgArgument);
                         using (Process msgProcess = Process.Start(msgInfo)) { }
                     }
                     catch (Exception ex)
