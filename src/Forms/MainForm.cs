@@ -420,7 +420,6 @@ namespace Allabex.WindowsServiceManager.Forms
                 // A version that cannot be found is shown as "Не определена" instead of an empty
                 // value.
                 string msgVersion = servVersion != null ? servVersion.ToString() : null;
-                string msgDescr = CurrentService.Description;
                 string msgCopyright = GetServiceCopyright(servFileName);
                 string msgDeveloper = GetServiceDeveloper(servFileName);
 
