@@ -640,13 +640,13 @@ namespace Allabex.WindowsServiceManager.Forms
                         System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(
                         configFile, System.Configuration.ConfigurationUserLevel.None);
 
-                    global::System.ServiceModel.Configuration.ServicesSection services_section =
+                    global::System.ServiceModel.Configuration.ServicesSection servicesSection =
                         global::System.ServiceModel.Configuration.ServiceModelSectionGroup.GetSectionGroup(config).Services;
 
                     global::System.ServiceModel.Configuration.ServiceElementCollection
-                        services_coll = services_section.Services;
+                        servicesCollection = servicesSection.Services;
 
-                    foreach (System.ServiceModel.Configuration.ServiceElement se in services_coll)
+                    foreach (System.ServiceModel.Configuration.ServiceElement se in servicesCollection)
                     {
                         // The first WCF service element whose name starts with the Windows service
                         // name supplies the address. Only its first base address is used; a
@@ -684,8 +684,8 @@ namespace Allabex.WindowsServiceManager.Forms
                     // Reflection-only loading reads the assembly's metadata without running its
                     // code; a native executable throws here, and the file version resource is used
                     // instead.
-                    Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    result = asw.GetName().Version;
+                    Assembly assembly = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
+                    result = assembly.GetName().Version;
                 }
                 catch (Exception)
                 {
@@ -715,12 +715,12 @@ namespace Allabex.WindowsServiceManager.Forms
             {
                 try
                 {
-                    Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                    Assembly assembly = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
+                    CustomAttributeData[] attributes = CustomAttributeData.GetCustomAttributes(assembly).Where(a =>
                         a.AttributeType.FullName == typeof(AssemblyDescriptionAttribute).FullName).ToArray();
                     // Throws when the assembly has no description attribute, which sends the
                     // lookup to the file's Comments field.
-                    result = (string)obj[0].ConstructorArguments[0].Value;
+                    result = (string)attributes[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -748,10 +748,10 @@ namespace Allabex.WindowsServiceManager.Forms
             {
                 try
                 {
-                    Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                    Assembly assembly = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
+                    CustomAttributeData[] attributes = CustomAttributeData.GetCustomAttributes(assembly).Where(a =>
                         a.AttributeType.FullName == typeof(AssemblyCopyrightAttribute).FullName).ToArray();
-                    result = (string)obj[0].ConstructorArguments[0].Value;
+                    result = (string)attributes[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -779,10 +779,10 @@ namespace Allabex.WindowsServiceManager.Forms
             {
                 try
                 {
-                    Assembly asw = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
-                    CustomAttributeData[] obj = CustomAttributeData.GetCustomAttributes(asw).Where(a =>
+                    Assembly assembly = Assembly.ReflectionOnlyLoadFrom(serviceFileName);
+                    CustomAttributeData[] attributes = CustomAttributeData.GetCustomAttributes(assembly).Where(a =>
                         a.AttributeType.FullName == typeof(AssemblyCompanyAttribute).FullName).ToArray();
-                    result = (string)obj[0].ConstructorArguments[0].Value;
+                    result = (string)attributes[0].ConstructorArguments[0].Value;
                 }
                 catch (Exception)
                 {
@@ -831,9 +831,9 @@ namespace Allabex.WindowsServiceManager.Forms
                 foreach (string file in files)
                 {
                     FileInfo fi = new FileInfo(file);
-                    Assembly asw = Assembly.LoadFile(fi.FullName);
+                    Assembly assembly = Assembly.LoadFile(fi.FullName);
 
-                    Type[] types = asw.GetTypes();
+                    Type[] types = assembly.GetTypes();
                     foreach (Type type in types)
                     {
                         if (IsService(type))
